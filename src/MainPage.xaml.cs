@@ -157,7 +157,7 @@ namespace SolsaLin
             Random rnd = new Random();
             shuffledQuizData = quizData.OrderBy(q => rnd.Next()).ToList();
 
-            var last = shuffledQuizData.Last();
+            var last = quizData.Last();
             shuffledQuizData.Remove(last);
             shuffledQuizData.Add(last);
 
@@ -324,7 +324,7 @@ namespace SolsaLin
         private async void OnDownloadButtonClicked(object sender, EventArgs e)
         {
             // Atunci când sunt răspunse toate întrebările și se apasă butonul „Descarcă diploma”, browserul se va deschide automat
-            await Browser.OpenAsync("https://diploma-host.example/wp-content/uploads/2025/04/Diploma-de-Mare-Cercetas-al-Banatului-Montan.pdf", BrowserLaunchMode.System);
+            await Browser.OpenAsync("https://diploma-host.example/wp-content/uploads/2025/04/Diploma-de-Mare-Cercetas-al-Banatului-Montan.pdf", BrowserLaunchMode.SystemPreferred);
         }
     }
 }
