@@ -31,7 +31,7 @@ namespace SolsaLin
                 "Indiciu:Caută pe platou copacul care NU este brad, fag sau mesteacăn. Uită-te cu atenție pe trunchi – vei găsi răspunsul dorit!"
             ),
               (
-                "Un cuvânt cu 12 litere stã ascuns.\r\nAre munte, luminã si drum în el.\r\nDar literele sunt amestecate, ca frunzele în vânt.\r\nCautã-le pe toate si pune-le in rând - vei descoperi locul din poveste!\"\r\n\r\n\r\nLUNRANSTACIN",
+                "Un cuvânt cu 8 litere stã ascuns.\r\nAre munte, luminã si drum în el.\r\nDar literele sunt amestecate, ca frunzele în vânt.\r\nCautã-le pe toate si pune-le in rând - vei descoperi locul din poveste!\"\r\n\r\n\r\nXEBDENZE",
                 "zenbedex",
                 "Indiciu: Descoperă ce înseamnă anagramă și proba este ca și rezolvată"
             ),

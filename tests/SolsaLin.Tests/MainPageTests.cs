@@ -99,6 +99,11 @@ namespace SolsaLin.Tests
 
             Answer($"  {SwapCase(quiz[0].Answer)} ");
             Assert.Equal(quiz[1].Question, question.Text);
+
+            // Anagrama are exact literele răspunsului
+            var anagram = quiz.Single(q => q.Info.Contains("anagramă"));
+            Assert.Equal(anagram.Answer.ToUpper().Order(), anagram.Question.Split('\n').Last().Order());
+            Assert.Contains($" {anagram.Answer.Length} litere", anagram.Question);
         }
 
         [Fact]
